@@ -52,8 +52,7 @@ public partial class Status : System.Web.UI.Page
         // categories; every row adds exactly one to each, which keeps them aligned.
         strActive = "<dataset seriesName='Active' color='999999'>";
         string strResolved;
-        // This series is labelled "Resolved" but is filled from the Postponed column.
-        strResolved = "<dataset seriesName='Resolved' color='0099FF'>";
+        strResolved = "<dataset seriesName='Postponed' color='0099FF'>";
         string strClosed;
         strClosed = "<dataset seriesName='Closed' color='006F00'>";
         for (int i = 0; i < arColumnValues.Count; i++) {

@@ -235,9 +235,7 @@ public class RiskStatus : System.Web.UI.Page
 		
 		string strCategory										= "<categories>";
 		string strSeriesActive								= "<dataset seriesName='Active' color='999999'>";
-		// The series label shown on the chart comes from seriesName here. It is separate from the
-		// field whose values fill this dataset.
-		string strSeriesPostponed							= "<dataset seriesName='Resolved' color='0099FF'>";
+		string strSeriesPostponed							= "<dataset seriesName='Postponed' color='0099FF'>";
 		string strSeriesClosed								= "<dataset seriesName='Closed' color='006F00'>";
 
 		for (int i=0; i < RiskStatusDataList.Count; i++)

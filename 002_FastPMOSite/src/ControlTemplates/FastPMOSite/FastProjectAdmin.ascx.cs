@@ -8,8 +8,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.SqlClient;
-using Microsoft.SharePoint.Client;
-using Microsoft.SharePoint.Taxonomy;
 using Microsoft.SharePoint;
 
 namespace FastPMOSite.ControlTemplates.FastPMOSite

@@ -1,0 +1,9 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="IssueStatus" %>
+<html>
+<head runat="server"><title>Chart</title></head>
+<body>
+    <form id="form1" runat="server">
+        <asp:Literal ID="FCLiteral" runat="server" />
+    </form>
+</body>
+</html>
