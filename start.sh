@@ -7,7 +7,6 @@ cd "$(dirname "$0")" || exit 1
 root=$PWD
 port=${PORT:-8080}
 export SHAREPOINT_CONTENT=${SHAREPOINT_CONTENT:-$root/stubs/SharePoint/sample.xml}
-export MONO_IOMAP=all
 run=$(mktemp -d)
 trap 'kill $(jobs -p) 2>/dev/null; wait; rm -rf "$run"' EXIT
 trap 'exit 0' INT TERM
