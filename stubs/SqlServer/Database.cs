@@ -10,12 +10,7 @@ class SqlError(string message) : Exception(message);
 /// <summary>One result set: column names and rows.</summary>
 record ResultSet(string[] Names, List<object[]> Rows);
 
-class Procedure(string name, List<(string Name, object Default, bool HasDefault)> parameters, string body)
-{
-    public string Name = name;
-    public List<(string Name, object Default, bool HasDefault)> Parameters = parameters;
-    public string Body = body;
-}
+record Procedure(string Name, List<(string Name, object Default, bool HasDefault)> Parameters, string Body);
 
 class Database
 {
