@@ -1,8 +1,8 @@
 #!/bin/bash
 # Starts the program: the SQL Server stand-in, fastcgi-mono-server4 with the SharePoint host site
 # at / and the report parts at /Issues, /Tasks, /Risks and /Charts, and nginx in front of it on
-# 127.0.0.1:$PORT (8080 unless set; FastCGI on the next port). SHAREPOINT_CONTENT names the SharePoint content file (the
-# sample unless set). Ctrl-C, or ending this script, stops them all.
+# 127.0.0.1:$PORT (8080 unless set; FastCGI on the next port). SHAREPOINT_CONTENT names the
+# SharePoint content file (the sample unless set). Ctrl-C, or ending this script, stops them all.
 cd "$(dirname "$0")" || exit 1
 root=$PWD
 port=${PORT:-8080}
