@@ -64,13 +64,12 @@ public partial class OnTime : System.Web.UI.Page
             // red.
             if (temp.ProgressCount > 74)
             {
-                // The name is concatenated unescaped, so a quote in WebName ends the attribute
-                // early.
-                strXML = strXML + "<set name='" + temp.WebName + "' value='" + temp.ProgressCount.ToString() + "' color='006F00' />";
+                // The name is escaped, so a quote in WebName stays inside the attribute.
+                strXML = strXML + "<set name='" + System.Security.SecurityElement.Escape(temp.WebName) + "' value='" + temp.ProgressCount.ToString() + "' color='006F00' />";
             }
             else
             {
-                strXML = strXML + "<set name='" + temp.WebName + "' value='" + temp.ProgressCount.ToString() + "' color='FF0000' />";
+                strXML = strXML + "<set name='" + System.Security.SecurityElement.Escape(temp.WebName) + "' value='" + temp.ProgressCount.ToString() + "' color='FF0000' />";
             }
         }
 

@@ -83,7 +83,7 @@ public partial class Status : System.Web.UI.Page
             IssueStatus temp = (IssueStatus)projects[i];
 
             //Append <category name='...' /> to strCategories
-            strCategories += "<category name='" + temp.WebName + "' />";
+            strCategories += "<category name='" + System.Security.SecurityElement.Escape(temp.WebName) + "' />";
             //Add <set value='...' /> to each of the datasets
             strDataActive += "<set value='" + temp.Active.ToString() + "' />";
             strDataResolved += "<set value='" + temp.Resolved.ToString() + "' />";

@@ -74,13 +74,12 @@ public class OnTime : System.Web.UI.Page
             // 75 and above draws green, 74 and below red; for example 80 is green and 74 is red.
             if (tpCount.ProgressCount > 74)
             {
-                // WebName goes into the chart XML unescaped, so a quote in a project name ends the
-                // attribute early.
-                strProgressChart = strProgressChart + "<set name='" + tpCount.WebName + "' value='" + tpCount.ProgressCount.ToString() + "' color='006F00' />";
+                // WebName is escaped, so a quote in a project name stays inside the attribute.
+                strProgressChart = strProgressChart + "<set name='" + System.Security.SecurityElement.Escape(tpCount.WebName) + "' value='" + tpCount.ProgressCount.ToString() + "' color='006F00' />";
             }
             else
             {
-                strProgressChart = strProgressChart + "<set name='" + tpCount.WebName + "' value='" + tpCount.ProgressCount.ToString() + "' color='FF0000' />";
+                strProgressChart = strProgressChart + "<set name='" + System.Security.SecurityElement.Escape(tpCount.WebName) + "' value='" + tpCount.ProgressCount.ToString() + "' color='FF0000' />";
             }
         }
 

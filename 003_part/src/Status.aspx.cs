@@ -88,9 +88,8 @@ public class Status : System.Web.UI.Page
         {
             TaskStatus tpChart = (TaskStatus)alTasks[i];
 
-            // The project name is placed in the XML as-is, without escaping quotes or angle
-            // brackets.
-            categories = categories + "<category name='" + tpChart.WebName + "' />";
+            // The project name is escaped, so quotes or angle brackets in it keep the XML whole.
+            categories = categories + "<category name='" + System.Security.SecurityElement.Escape(tpChart.WebName) + "' />";
             series1 = series1 + "<set value='" + tpChart.NotStarted.ToString() + "' />";
             series2 = series2 + "<set value='" + tpChart.InProgress.ToString() + "' />";
             series3 = series3 + "<set value='" + tpChart.Completed.ToString() + "' />";

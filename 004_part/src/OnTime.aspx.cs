@@ -51,13 +51,13 @@ public partial class OnTime : System.Web.UI.Page
             // Values are whole numbers, so "> 74" means 75 or more: 75 is green and 74 is red.
             if (objCol.ProgressCount > 74)
             {
-                // WebName goes into a single-quoted attribute unescaped, so a quote or '<' in a
-                // project name breaks the XML.
-                strXML = strXML + "<set name='" + objCol.WebName + "' value='" + objCol.ProgressCount + "' color='006F00' />";
+                // WebName goes into a single-quoted attribute escaped, so a quote or '<' in a
+                // project name keeps the XML whole.
+                strXML = strXML + "<set name='" + System.Security.SecurityElement.Escape(objCol.WebName) + "' value='" + objCol.ProgressCount + "' color='006F00' />";
             }
             else
             {
-                strXML = strXML + "<set name='" + objCol.WebName + "' value='" + objCol.ProgressCount + "' color='FF0000' />";
+                strXML = strXML + "<set name='" + System.Security.SecurityElement.Escape(objCol.WebName) + "' value='" + objCol.ProgressCount + "' color='FF0000' />";
             }
         }
         strXML = strXML + "</graph>";

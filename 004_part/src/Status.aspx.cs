@@ -57,7 +57,7 @@ public partial class Status : System.Web.UI.Page
         strClosed = "<dataset seriesName='Closed' color='006F00'>";
         for (int i = 0; i < arColumnValues.Count; i++) {
             RiskStatus objCol = (RiskStatus)arColumnValues[i];
-            strCat = strCat + "<category name='" + objCol.WebName + "' />";
+            strCat = strCat + "<category name='" + System.Security.SecurityElement.Escape(objCol.WebName) + "' />";
             strActive = strActive + "<set value='" + objCol.Active.ToString() + "' />";
             strResolved = strResolved + "<set value='" + objCol.Postponed.ToString() + "' />";
             strClosed = strClosed + "<set value='" + objCol.Closed.ToString() + "' />";

@@ -113,9 +113,9 @@ public class DeliverableStatus : System.Web.UI.Page
 			// Each set below is matched to a category by position, so every dataset must gain
 			// exactly one set per row, in the same order as the categories.
 			DeliverableItem						= (_DeliverableStatus) DeliverableStatusDataList[i];
-			// UserName goes into a single-quoted attribute exactly as read, so it must not contain
-			// characters that would end or break the attribute.
-			strCategory							= strCategory+"<category name='" + DeliverableItem.UserName + "' />";
+			// UserName goes into a single-quoted attribute escaped, so quotes or markup characters
+			// in it stay inside the attribute.
+			strCategory							= strCategory+"<category name='" + System.Security.SecurityElement.Escape(DeliverableItem.UserName) + "' />";
 
 			strSeriesNotStarted					= strSeriesNotStarted+"<set value='" + DeliverableItem.NotStarted.ToString() + "' />";
 			strSeriesInProgress					= strSeriesInProgress+"<set value='" + DeliverableItem.InProgress.ToString() + "' />";
@@ -241,7 +241,7 @@ public class RiskStatus : System.Web.UI.Page
 		for (int i=0; i < RiskStatusDataList.Count; i++)
 		{
 			RiskItem						= (_RiskStatus) RiskStatusDataList[i];
-			strCategory							= strCategory+"<category name='" + RiskItem.UserName + "' />";
+			strCategory							= strCategory+"<category name='" + System.Security.SecurityElement.Escape(RiskItem.UserName) + "' />";
 
 			strSeriesActive						= strSeriesActive+"<set value='" + RiskItem.Active.ToString() + "' />";
 			// Postponed values fill the second dataset, so they stack between Active and Closed.
@@ -358,7 +358,7 @@ public class IssueStatus : System.Web.UI.Page
 		for (int i=0; i < IssueDataList.Count; i++)
 		{
 			IssueItem						= (_IssueStatus) IssueDataList[i];
-			strCategory							= strCategory+"<category name='" + IssueItem.UserName + "' />";
+			strCategory							= strCategory+"<category name='" + System.Security.SecurityElement.Escape(IssueItem.UserName) + "' />";
 
 			strSeriesActive						= strSeriesActive+"<set value='" + IssueItem.Active.ToString() + "' />";
 			strSeriesResolved					= strSeriesResolved+"<set value='" + IssueItem.Resolved.ToString() + "' />";
@@ -462,7 +462,7 @@ public class TaskStatus : System.Web.UI.Page
 		for (int i=0; i < TaskStatusDataList.Count; i++)
 		{
 			TaskItem						= (_TaskStatus) TaskStatusDataList[i];
-			strCategory							= strCategory+"<category name='" + TaskItem.UserName + "' />";
+			strCategory							= strCategory+"<category name='" + System.Security.SecurityElement.Escape(TaskItem.UserName) + "' />";
 
 			strSeriesNotStarted					= strSeriesNotStarted+"<set value='" + TaskItem.NotStarted.ToString() + "' />";
 			strSeriesInProgress					= strSeriesInProgress+"<set value='" + TaskItem.InProgress.ToString() + "' />";

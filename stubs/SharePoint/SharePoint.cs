@@ -55,7 +55,7 @@ namespace Microsoft.SharePoint
         }
     }
 
-    public class SPWeb
+    public class SPWeb : IDisposable
     {
         private readonly XElement web;
 
@@ -78,6 +78,11 @@ namespace Microsoft.SharePoint
         public SPListCollection Lists
         {
             get { return new SPListCollection(web); }
+        }
+
+        /// <summary>A web read from the content file holds nothing to release.</summary>
+        public void Dispose()
+        {
         }
     }
 

@@ -99,6 +99,7 @@ namespace FastPMOSite.ControlTemplates.FastPMOSite
                 AddListItems(web, issuesList, "InsertIssue", connection);
                 SPList riskList = web.Lists["Risks"];
                 AddListItems(web, riskList, "InsertRisk", connection);
+                web.Dispose();
             }
             connection.Close();
             UpdateProjectData();
