@@ -28,9 +28,9 @@ public partial class Status : System.Web.UI.Page
     #region PageLoad...
     protected void Page_Load(object sender, EventArgs e)
     {
-        FCLiteral.Text = CreateDeliverableStatusChart();
+        FCLiteral.Text = CreateIssueStatusChart();
     }
-    public string CreateDeliverableStatusChart()
+    public string CreateIssueStatusChart()
     {
         string ConnectionString = ConfigurationManager.ConnectionStrings["BelroVik"].ConnectionString;
         SqlConnection myConnection = new SqlConnection(ConnectionString);

@@ -29,13 +29,13 @@ public class ListItemReport : System.Web.UI.Page
             string connectionString;
             connectionString = ConfigurationManager.ConnectionStrings["BelroVik"].ConnectionString;
             SqlConnection myConnection = new SqlConnection(connectionString);
-            SqlCommand cmdProjet = new SqlCommand("GetTasksProjectNames", myConnection);
-            cmdProjet.CommandType = CommandType.StoredProcedure;
+            SqlCommand cmdProject = new SqlCommand("GetTasksProjectNames", myConnection);
+            cmdProject.CommandType = CommandType.StoredProcedure;
 
             ddlProject.DataTextField = "WebName";
             ddlProject.DataValueField = "WebName";
             myConnection.Open();
-            ddlProject.DataSource = cmdProjet.ExecuteReader();
+            ddlProject.DataSource = cmdProject.ExecuteReader();
             ddlProject.DataBind();
             // "All" goes in at index 0 after binding, so it is the default and is never a project
             // name sent to the database.

@@ -32,21 +32,21 @@ public class Status : System.Web.UI.Page
 
     protected void Page_Load(object sender, EventArgs e)
     {
-        FCLiteral.Text = CreateDeliverableStatusChart();
+        FCLiteral.Text = CreateTaskStatusChart();
     }
 
 
-    public string CreateDeliverableStatusChart()
+    public string CreateTaskStatusChart()
     {
 
         string connectionString;
         connectionString = ConfigurationManager.ConnectionStrings["BelroVik"].ConnectionString;
         SqlConnection myConnection = new SqlConnection(connectionString);
-        SqlCommand cmdProgress = new SqlCommand("GetTaskStatus", myConnection);
-        cmdProgress.CommandType = CommandType.StoredProcedure;
+        SqlCommand cmdStatus = new SqlCommand("GetTaskStatus", myConnection);
+        cmdStatus.CommandType = CommandType.StoredProcedure;
         myConnection.Open();
 
-        SqlDataReader reader = cmdProgress.ExecuteReader();
+        SqlDataReader reader = cmdStatus.ExecuteReader();
 
 
         ArrayList alTasks = new ArrayList();

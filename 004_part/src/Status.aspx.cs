@@ -16,10 +16,10 @@ public partial class Status : System.Web.UI.Page
 {
     protected void Page_Load(object sender, EventArgs e)
     {
-        FCLiteral.Text = CreateDeliverableStatusChart();
+        FCLiteral.Text = CreateRiskStatusChart();
     }
 
-    public string CreateDeliverableStatusChart()
+    public string CreateRiskStatusChart()
     {
         // Retrieve values from DataReader into an ArrayList and build the chart XML from it.
         string connectionString = ConfigurationManager.ConnectionStrings["BelroVik"].ConnectionString;
@@ -51,29 +51,29 @@ public partial class Status : System.Web.UI.Page
         // The three datasets must each hold one set per category, in the same order as the
         // categories; every row adds exactly one to each, which keeps them aligned.
         strActive = "<dataset seriesName='Active' color='999999'>";
-        string strResolved;
-        strResolved = "<dataset seriesName='Postponed' color='0099FF'>";
+        string strPostponed;
+        strPostponed = "<dataset seriesName='Postponed' color='0099FF'>";
         string strClosed;
         strClosed = "<dataset seriesName='Closed' color='006F00'>";
         for (int i = 0; i < arColumnValues.Count; i++) {
             RiskStatus objCol = (RiskStatus)arColumnValues[i];
             strCat = strCat + "<category name='" + System.Security.SecurityElement.Escape(objCol.WebName) + "' />";
             strActive = strActive + "<set value='" + objCol.Active.ToString() + "' />";
-            strResolved = strResolved + "<set value='" + objCol.Postponed.ToString() + "' />";
+            strPostponed = strPostponed + "<set value='" + objCol.Postponed.ToString() + "' />";
             strClosed = strClosed + "<set value='" + objCol.Closed.ToString() + "' />";
         }
 
         strCat = strCat + "</categories>";
 
         strActive = strActive + "</dataset>";
-        strResolved = strResolved + "</dataset>";
+        strPostponed = strPostponed + "</dataset>";
         strClosed = strClosed + "</dataset>";
 
         // The chart expects categories before the datasets; the series are stacked in the order
         // appended.
         strXML = strXML + strCat;
         strXML = strXML + strActive;
-        strXML = strXML + strResolved;
+        strXML = strXML + strPostponed;
         strXML = strXML + strClosed;
 
         strXML = strXML + "</graph>";

@@ -194,14 +194,14 @@ public class RiskStatus : System.Web.UI.Page
 
 	protected void Page_Load(System.Object sender, System.EventArgs e)
 	{
-		FCLiteral.Text = this.CreateDeliverableStatusChart();
+		FCLiteral.Text = this.CreateRiskStatusChart();
 	}
 
 	/// <summary>
 	/// Runs GetRiskStatusByUser. The procedure must return UserName, Active, Postponed and Closed
 	/// as int columns.
 	/// </summary>
-	public string CreateDeliverableStatusChart() 
+	public string CreateRiskStatusChart() 
 	{
 		string connectionString			= ConfigurationManager.ConnectionStrings["BelroVik"].ConnectionString;			
 		System.Data.SqlClient.SqlConnection dbConnection		= new System.Data.SqlClient.SqlConnection(connectionString);
@@ -310,14 +310,14 @@ public class IssueStatus : System.Web.UI.Page
 
 	protected void Page_Load(System.Object sender, System.EventArgs e)
 	{
-		FCLiteral.Text = this.CreateDeliverableStatusChart();
+		FCLiteral.Text = this.CreateIssueStatusChart();
 	}
 
 	/// <summary>
 	/// Runs GetIssueStatusbyUser. The procedure must return UserName, Active, Resolved and Closed
 	/// as int columns.
 	/// </summary>
-	public string CreateDeliverableStatusChart() 
+	public string CreateIssueStatusChart() 
 	{
 		string connectionString			= ConfigurationManager.ConnectionStrings["BelroVik"].ConnectionString;			
 		System.Data.SqlClient.SqlConnection dbConnection		= new System.Data.SqlClient.SqlConnection(connectionString);
@@ -410,14 +410,14 @@ public class TaskStatus : System.Web.UI.Page
 
 	protected void Page_Load(System.Object sender, System.EventArgs e)
 	{
-		FCLiteral.Text = this.CreateDeliverableStatusChart();
+		FCLiteral.Text = this.CreateTaskStatusChart();
 	}
 
 	/// <summary>
 	/// Runs GetTaskStatusByUser. The procedure must return UserName, NotStarted, InProgress,
 	/// Completed, Deferred and Waiting as int columns.
 	/// </summary>
-	public string CreateDeliverableStatusChart() 
+	public string CreateTaskStatusChart() 
 	{
 		string connectionString			= ConfigurationManager.ConnectionStrings["BelroVik"].ConnectionString;			
 		System.Data.SqlClient.SqlConnection dbConnection		= new System.Data.SqlClient.SqlConnection(connectionString);
